@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpawnTest : MonoBehaviour
+{
+    // The guests stand under this.
+    public Transform spawnParent;
+}
