@@ -78,6 +78,10 @@ public class Scene
         state.ModUISprites = Sprites("legend", 8);
         var legend = Make("Legend", 0, 0);
         state.ModUIImages = Enumerable.Range(1, 8).Select(i => Image("Legend " + i, legend)).ToList();
+        state.successIndicator = Make("Success indicator", 0, 0).AddComponent<Text>();
+        state.successIndicator.gameObject.SetActive(false);
+        state.newIndicator = Make("New greeting indicator", 0, 0);
+        state.newIndicator.SetActive(false);
         state.successRateRequiredByAttempts = new AnimationCurve(new Keyframe(0, 0.2f), new Keyframe(10, 0.8f));
 
         scene.guests = Make("Guests", 0, 0).transform;
@@ -185,6 +189,10 @@ public class Scene
             if (state.greetingMenuText[i].text != "")
                 s.AppendLine($"  [{i + 1}] {state.greetingMenuText[i].text}{(state.greetingMenuButtons[i].interactable ? "" : " (disabled)")}");
         }
+        if (state.successIndicator.gameObject.activeInHierarchy)
+            s.AppendLine($"Greeting said: {state.successIndicator.text}");
+        if (state.newIndicator.activeInHierarchy)
+            s.AppendLine("NEW GREETING");
         if (ui.gameOverScreen.activeInHierarchy)
             s.AppendLine("GAME OVER");
         return s.ToString();

@@ -9,6 +9,9 @@ public class GameState : MonoBehaviour
     public Text strikeText;
     public List<string> greetings;
     public List<string> failureMessages;
+    public Text successIndicator;
+    public float successIndicatorTime = 2f;
+    public GameObject newIndicator;
     
     public GameObject characterSpawnLocation;
 
@@ -229,6 +232,7 @@ public class GameState : MonoBehaviour
     {
         strikes++;
         AddFailInPerformance();
+        updateScores();
     }
 
     public void EndGreeting()
@@ -287,10 +291,14 @@ public class GameState : MonoBehaviour
     }
     public void IndicateSuccess(bool success, string greetingChosen)
     {
+        successIndicator.text = success ? greetingChosen : failureMessages[Random.Range(0, failureMessages.Count)];
+        successIndicator.gameObject.SetActive(true);
+        Invoke("CleanupSuccessIndicator", successIndicatorTime);
     }
     
     void CleanupSuccessIndicator()
     {
+        successIndicator.gameObject.SetActive(false);
     }
 
     public void BeginNewGreeting(Guest guest)
@@ -444,10 +452,12 @@ public class GameState : MonoBehaviour
     
     void setNewIndictor()
     {
+        newIndicator.SetActive(true);
     }
 
     void CleanupNewIndicator()
     {
+        newIndicator.SetActive(false);
     }
 
     public void CreatePortrait(Guest guest)

@@ -26,8 +26,7 @@ public class SoundController : MonoBehaviour
         sfxAudio = GetComponents<AudioSource>()[1];
 
         mixer.GetFloat("Music_Vol", out musicVolume);
-        // Maps the mixer range of -40 to 0 dB onto 0 to 1, while the setters below map 0 to 1 onto
-        // -20 to 0 dB. A saved 0.5 read back here is -20 dB, which sets -10 dB.
+        // Maps the mixer range of -40 to 0 dB onto 0 to 1, as the setters below map it back.
         musicVolume = musicVolume.Remap(-40, 0, 0, 1);
         mixer.GetFloat("SFX_Vol", out sfxVolume);
         sfxVolume = sfxVolume.Remap(-40, 0, 0, 1);
@@ -38,17 +37,17 @@ public class SoundController : MonoBehaviour
 
     public void SetMusicVolume(float val) {
         musicVolume = val;
-        mixer.SetFloat("Music_Vol", musicVolume.Remap(0, 1, -20, 0));
+        mixer.SetFloat("Music_Vol", musicVolume.Remap(0, 1, -40, 0));
     }
 
     public void SetSFXVolume(float val) {
         sfxVolume = val;
-        mixer.SetFloat("SFX_Vol", sfxVolume.Remap(0, 1, -20, 0));
+        mixer.SetFloat("SFX_Vol", sfxVolume.Remap(0, 1, -40, 0));
     }
 
     public void SetMasterVolume(float val) {
         masterVolume = val;
-        mixer.SetFloat("Master_Vol", masterVolume.Remap(0, 1, -20, 0));
+        mixer.SetFloat("Master_Vol", masterVolume.Remap(0, 1, -40, 0));
     }
 
     // Update is called once per frame
