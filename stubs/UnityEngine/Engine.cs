@@ -34,6 +34,9 @@ namespace UnityEngine
             Time.deltaTime = seconds * Time.timeScale;
             Time.time += Time.deltaTime;
             Input.NextFrame();
+            // Agents move before Update, as Unity's AI update does, so that Update sees how far they went.
+            foreach (var agent in Live<NavMeshAgent>())
+                agent.Move(Time.deltaTime);
             var behaviours = Live<MonoBehaviour>();
             foreach (var b in behaviours.Where(b => !b.awoken))
             {
@@ -53,8 +56,6 @@ namespace UnityEngine
                 b.invokes.RemoveAll(due.Contains);
                 due.ForEach(i => Send(b, i.method));
             }
-            foreach (var agent in Live<NavMeshAgent>())
-                agent.Move(Time.deltaTime);
             foreach (var o in Live().Where(o => o.GetComponent<Animator>() != null))
                 o.components.OfType<MonoBehaviour>().ToList().ForEach(b => Send(b, "OnAnimatorMove"));
             Triggers();
