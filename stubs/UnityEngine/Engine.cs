@@ -57,12 +57,12 @@ namespace UnityEngine
                 due.ForEach(i => Send(b, i.method));
             }
             foreach (var o in Live().Where(o => o.GetComponent<Animator>() != null))
-                o.components.OfType<MonoBehaviour>().ToList().ForEach(b => Send(b, "OnAnimatorMove"));
+                SendAll(o, "OnAnimatorMove");
             Triggers();
             while (doomed.Any())
             {
                 var o = doomed[0];
-                doomed.RemoveAll(d => d == o);
+                doomed.RemoveAt(0);
                 Remove(o);
             }
         }

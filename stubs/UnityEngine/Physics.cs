@@ -76,7 +76,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Collider collider;
     }
 
     public struct LayerMask
@@ -93,14 +92,12 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask = -1)
         {
             hit = new RaycastHit();
-            var hits = Engine.Live().Where(o => (layerMask & (1 << o.layer)) != 0)
+            var distances = Engine.Live().Where(o => (layerMask & (1 << o.layer)) != 0)
                 .SelectMany(o => o.components).OfType<BoxCollider>().Where(c => c.enabled)
-                .Select(c => (collider: c, distance: c.Enter(ray)))
-                .Where(h => h.distance >= 0 && h.distance <= maxDistance).OrderBy(h => h.distance).ToList();
-            if (!hits.Any())
+                .Select(c => c.Enter(ray)).Where(d => d >= 0 && d <= maxDistance).OrderBy(d => d).ToList();
+            if (!distances.Any())
                 return false;
-            hit.collider = hits[0].collider;
-            hit.point = ray.origin + ray.direction * hits[0].distance;
+            hit.point = ray.origin + ray.direction * distances[0];
             return true;
         }
     }

@@ -40,7 +40,7 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public float this[int i] => i == 0 ? x : i == 1 ? y : z;
+        internal float this[int i] => i == 0 ? x : i == 1 ? y : z;
 
         public float magnitude => (float)Math.Sqrt(Dot(this, this));
 
