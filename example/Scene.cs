@@ -158,12 +158,20 @@ public class Scene
         Engine.Frame(FrameTime);
     }
 
-    // The player clicks greeting button n; a disabled button does nothing, as in Unity.
+    // The player clicks greeting button n. As in Unity, a disabled button does nothing and an
+    // exception in its handler is logged while play goes on.
     public void Press(int n)
     {
         var button = state.greetingMenuButtons[n - 1];
-        if (button.interactable)
-            button.onClick.Invoke();
+        try
+        {
+            if (button.interactable)
+                button.onClick.Invoke();
+        }
+        catch (Exception e)
+        {
+            Debug.Log(e);
+        }
     }
 
     public string Legend() => "Legend: " + string.Join(", ", state.ModUIImages.Select(i => i.sprite.name)) + "\n";
