@@ -399,14 +399,14 @@ public class GameState : MonoBehaviour
         no_mods = Mathf.Min(noGreetings, no_mods);
         
         List<FeatureInfo> feature_infos = new List<FeatureInfo>();
-        // With has_new, one slot is left for the new greeting that the caller appends. Because the
-        // new category is part of the unlocked range, the random picks may also land on it.
+        // With has_new, one slot is left for the new greeting that the caller appends, and the
+        // random picks skip its category, the last one unlocked.
         for (int i = has_new ? 1 : 0; i < no_mods; i++)
         {
             FeatureInfo mod;
             do
             {
-                mod = featurePresetInfo[Random.Range(0, noGreetings)];
+                mod = featurePresetInfo[Random.Range(0, has_new ? noGreetings - 1 : noGreetings)];
             } while (feature_infos.Any(x => x.mod_category == mod.mod_category));
 
             feature_infos.Add(mod);

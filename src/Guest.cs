@@ -158,9 +158,11 @@ public class Guest : MonoBehaviour
 
     public void GreetedCorrectly()
     {
-        // AssignSeat returns -1 when every seat is taken, and indexing chairs with -1 throws.
+        // AssignSeat returns -1 when every seat is taken; the guest then leaves by an exit.
         seatIndex = SeatAllocator.instance.AssignSeat();
-        var gotoPos = SeatAllocator.instance.chairs[seatIndex].transform.position;
+        var gotoPos = seatIndex < 0
+            ? SeatAllocator.instance.exitPositions[Random.Range(0, SeatAllocator.instance.exitPositions.Length)].transform.position
+            : SeatAllocator.instance.chairs[seatIndex].transform.position;
                 
         this.GoToPoint(gotoPos);
         timerOn = true;

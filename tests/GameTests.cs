@@ -135,6 +135,18 @@ public class GameTests
         scene.Play(state.leaveTime);
         Assert.NotEqual(scene.seats.chairs[0].transform.position, guest.transform.position);
         Assert.Equal(0, scene.seats.AssignSeat());
+
+        // With every seat taken, the guest still scores and leaves by an exit.
+        scene = Scene.Load();
+        Meet();
+        guest = state.currentCharacter;
+        while (scene.seats.AssignSeat() >= 0) { }
+        scene.Press(Button(true));
+        Assert.Equal("Score: 1", state.scoreText.text);
+        Assert.False(state.Portrait.activeSelf);
+        scene.Play(4);
+        Assert.True(guest == null);
+        Assert.Equal("Strikes: 0", state.strikeText.text);
     }
 
     [Fact]
