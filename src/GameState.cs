@@ -116,13 +116,13 @@ public class GameState : MonoBehaviour
     /// Returns a shuffled copy and leaves the input list unchanged. Each index swaps with a random
     /// index at or after itself.
     /// </summary>
-    public List<T> ListShuffle<T>(List<T> alpha)
+    public List<T> ListShuffle<T>(List<T> list)
     {
-        List<T> copy = new List<T>(alpha);
+        List<T> copy = new List<T>(list);
         for (int idx = 0; idx < copy.Count; idx++)
         {
             var temp = copy[idx];
-            var rand_idx = Random.Range(idx, alpha.Count);
+            var rand_idx = Random.Range(idx, list.Count);
             copy[idx] = copy[rand_idx];
             copy[rand_idx] = temp;
         }
