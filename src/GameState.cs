@@ -79,7 +79,7 @@ public class GameState : MonoBehaviour
         // With no attempts in the window the success rate counts as 1, so an idle player scores as
         // fully successful.
         var succ_rate =
-            noAttemptedInPeriod == 0 ? 1f: ((float)noSuccessInPeriod/(float)noAttemptedInPeriod);
+            noAttemptedInPeriod == 0 ? 1f: ((float)noSuccessInPeriod/noAttemptedInPeriod);
         var req_rate = successRateRequiredByAttempts.Evaluate(noAttemptedInPeriod);
         // Normalises the success rate against the curve's required rate and clamps at zero.
         // Example: 3 of 4 succeeded with a required rate of 0.5 gives (0.75-0.5)/0.5 = 0.5; a

@@ -29,7 +29,7 @@ public class Player : MonoBehaviour {
       if (Input.GetMouseButtonDown(0) && canMove) {
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, distance, (int)layer))
+        if (Physics.Raycast(ray, out hit, distance, layer))
         {
           agent.SetDestination(hit.point);
           marker.transform.position = hit.point;
