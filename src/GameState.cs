@@ -326,8 +326,6 @@ public class GameState : MonoBehaviour
             }
             else
             {
-                FeatureInfo featureInfo =featurePresetInfo[Random.Range(0, noGreetings)];
-                
                 guest.Body = Sprite00Body[Random.Range(0, Sprite00Body.Count)];
                 guest.Suit = Sprite01Suit[Random.Range(0, Sprite01Suit.Count)];
                 guest.Eyes = Sprite02Eyes[Random.Range(0, Sprite02Eyes.Count)];
