@@ -434,7 +434,7 @@ public class GameState : MonoBehaviour
         
         CreateGreetingMenu(guest, CurrentFeatureInfos(), newGreeting);
         CreatePortrait(guest);
-        setNewIndictor();
+        setNewIndicator();
     }
 
     public void DoCharacter(Guest guest)
@@ -448,7 +448,7 @@ public class GameState : MonoBehaviour
         CreateGreetingMenu(guest, CurrentFeatureInfos(), newGreeting);
     }
     
-    void setNewIndictor()
+    void setNewIndicator()
     {
         newIndicator.SetActive(true);
     }
